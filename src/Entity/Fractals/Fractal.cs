@@ -72,16 +72,16 @@ namespace HyperFractal.Entity.Fractals
         }
 
         /// <summary>
-        /// Each thread renders its own band of rows into a private buffer and copies that band into
-        /// ZBuffer at offset length * threadId. Example: resolution 800 with 4 threads gives 200
-        /// rows per band and length 160000, so thread 2 covers rows 400 to 599 and writes from
-        /// index 320000.
+        /// Each thread renders its own band of rows into a private buffer and copies that band, of
+        /// length rows times resolution, into ZBuffer at offset length * threadId. Example:
+        /// resolution 800 with 4 threads gives 200 rows per band and length 160000, so thread 2
+        /// covers rows 400 to 599 and writes from index 320000.
         /// </summary>
         public void Generate(int threadId, int resolution, int steps, Point3d[] ZBuffer)
         {
             GSpot.I.CurrentRender.ThreadsIsRender[threadId] = true;
             Logger.I.WriteLine("Thread " + threadId.ToString() + " started");
-            int length = (resolution * resolution) / GSpot.I.CurrentRender.ThreadsCount;
+            int length = (resolution / GSpot.I.CurrentRender.ThreadsCount) * resolution;
             Point3d[] buffer = new Point3d[length];
             // The view spans from -Zoom to +Zoom on each axis. Example: Zoom 1.5 at resolution 600
             // gives 0.005 per pixel, and 300 steps gives a depth step of 0.01.
@@ -120,12 +120,12 @@ namespace HyperFractal.Entity.Fractals
             int firstRow = (resolution / GSpot.I.CurrentRender.ThreadsCount) * threadId;
             int lastRow = firstRow + (resolution / GSpot.I.CurrentRender.ThreadsCount);
             // This is the growth of the sampling window per depth layer. ThreePoint adds it on
-            // every layer so deeper layers cover a wider area, while Parallel keeps the scale
+            // every layer so deeper layers cover a wider area, while ZeroPoint keeps the scale
             // fixed at 1.
             double perspective = Math.Abs(this._minZ) * stepZ;
             perspective *= GSpot.I.CurrentRender.Perspective;
             double scale = 1.0 - perspective;
-            if (GSpot.I.CurrentRender.Projection == Render.ProjectionType.Parallel)
+            if (GSpot.I.CurrentRender.Projection == Render.ProjectionType.ZeroPoint)
             {
                 scale = 1.0;
             }
