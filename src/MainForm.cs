@@ -32,7 +32,7 @@ namespace HyperFractal
         private ToolStripMenuItem renderMenuItem;
         internal ToolStripMenuItem startMenuItem;
         internal ToolStripMenuItem stopMenuItem;
-        private ToolStripMenuItem shadingMenuItem;
+        internal ToolStripMenuItem shadingMenuItem;
         internal ToolStripMenuItem shadowsMenuItem;
         internal ToolStripMenuItem invertColorsMenuItem;
         private ToolStripMenuItem helpMenuItem;
