@@ -22,7 +22,7 @@ namespace HyperFractal
         private IContainer components;
         private MenuStrip menuStrip;
         private ToolStripMenuItem fileMenuItem;
-        private ToolStripMenuItem saveSettingsMenuItem;
+        internal ToolStripMenuItem saveSettingsMenuItem;
         private ToolStripMenuItem loadSettingsMenuItem;
         private ToolStripMenuItem saveImageMenuItem;
         private ToolStripMenuItem exitMenuItem;
