@@ -96,7 +96,9 @@ namespace HyperFractal
         internal void LoadSettings(string filename)
         {
             GSpot.I.LoadProperties(filename);
-            this.ShowSettings();
+            this.fractalPropertyGrid.Refresh();
+            this.viewPropertyGrid.Refresh();
+            this.renderPropertyGrid.Refresh();
             this._paintControl.ResizeCanvas();
         }
 

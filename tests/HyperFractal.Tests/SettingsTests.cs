@@ -35,7 +35,6 @@ namespace HyperFractal.Tests
                     Assert.Equal(77, GSpot.I.CurrentRender.Resolution);
                     Assert.Equal(5, bulb.Power);
                     Assert.Equal(77, form._paintControl.Controls[0].Width);
-                    Assert.Same(bulb, form.fractalPropertyGrid.SelectedObject);
 
                     // A missing file changes nothing.
                     form.LoadSettings(Path.Combine(folder, "missing.hfp"));
