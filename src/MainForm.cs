@@ -222,7 +222,7 @@ namespace HyperFractal
             base.Dispose(disposing);
         }
 
-        private ToolStripMenuItem MenuItem(string text, EventHandler click)
+        private ToolStripMenuItem CreateMenuItem(string text, EventHandler click)
         {
             ToolStripMenuItem item = new ToolStripMenuItem(text);
             item.Click += click;
@@ -232,23 +232,23 @@ namespace HyperFractal
         private void InitializeComponent()
         {
             this.components = new Container();
-            this.saveSettingsMenuItem = this.MenuItem("&Save settings", this.saveSettingsMenuItem_Click);
-            this.loadSettingsMenuItem = this.MenuItem("&Load settings...", this.loadSettingsMenuItem_Click);
-            this.saveImageMenuItem = this.MenuItem("Save &image...", this.saveImageMenuItem_Click);
-            this.exitMenuItem = this.MenuItem("E&xit", this.exitMenuItem_Click);
+            this.saveSettingsMenuItem = this.CreateMenuItem("&Save settings", this.saveSettingsMenuItem_Click);
+            this.loadSettingsMenuItem = this.CreateMenuItem("&Load settings...", this.loadSettingsMenuItem_Click);
+            this.saveImageMenuItem = this.CreateMenuItem("Save &image...", this.saveImageMenuItem_Click);
+            this.exitMenuItem = this.CreateMenuItem("E&xit", this.exitMenuItem_Click);
             this.fileMenuItem = new ToolStripMenuItem("&File");
             this.fileMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.saveSettingsMenuItem, this.loadSettingsMenuItem, new ToolStripSeparator(),
                 this.saveImageMenuItem, new ToolStripSeparator(), this.exitMenuItem });
 
-            this.RenderViewMenuItem = this.MenuItem("&Render view", this.RenderViewMenuItem_Click);
-            this.LogMenuItem = this.MenuItem("&Log", this.LogMenuItem_Click);
+            this.RenderViewMenuItem = this.CreateMenuItem("&Render view", this.RenderViewMenuItem_Click);
+            this.LogMenuItem = this.CreateMenuItem("&Log", this.LogMenuItem_Click);
             this.viewMenuItem = new ToolStripMenuItem("&View");
             this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.RenderViewMenuItem, this.LogMenuItem });
 
-            this.startMenuItem = this.MenuItem("&Start", this.startMenuItem_Click);
+            this.startMenuItem = this.CreateMenuItem("&Start", this.startMenuItem_Click);
             this.startMenuItem.ShortcutKeys = Keys.F5;
-            this.stopMenuItem = this.MenuItem("S&top", this.stopMenuItem_Click);
+            this.stopMenuItem = this.CreateMenuItem("S&top", this.stopMenuItem_Click);
             this.renderMenuItem = new ToolStripMenuItem("&Render");
             this.renderMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.startMenuItem, this.stopMenuItem });
 
@@ -256,7 +256,7 @@ namespace HyperFractal
             string[] shadeNames = { "Light", "Exp", "Distance", "Linear", "Sum of Exp(x2)", "Exp(x2)", "Entropy" };
             for (int shadeType = 0; shadeType < shadeNames.Length; shadeType++)
             {
-                ToolStripMenuItem shadeItem = this.MenuItem(shadeNames[shadeType], this.shadeMenuItem_Click);
+                ToolStripMenuItem shadeItem = this.CreateMenuItem(shadeNames[shadeType], this.shadeMenuItem_Click);
                 shadeItem.Tag = shadeType;
                 this.shadingMenuItem.DropDownItems.Add(shadeItem);
             }
@@ -264,11 +264,11 @@ namespace HyperFractal
             this.shadowsMenuItem.CheckOnClick = true;
             this.shadowsMenuItem.Checked = true;
             this.shadowsMenuItem.CheckedChanged += new EventHandler(this.shadowsMenuItem_CheckedChanged);
-            this.invertColorsMenuItem = this.MenuItem("&Invert colors", this.invertColorsMenuItem_Click);
+            this.invertColorsMenuItem = this.CreateMenuItem("&Invert colors", this.invertColorsMenuItem_Click);
             this.shadingMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 new ToolStripSeparator(), this.shadowsMenuItem, this.invertColorsMenuItem });
 
-            this.aboutMenuItem = this.MenuItem("&About", this.aboutMenuItem_Click);
+            this.aboutMenuItem = this.CreateMenuItem("&About", this.aboutMenuItem_Click);
             this.helpMenuItem = new ToolStripMenuItem("&Help");
             this.helpMenuItem.DropDownItems.Add(this.aboutMenuItem);
 

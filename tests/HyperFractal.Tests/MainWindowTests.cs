@@ -9,7 +9,7 @@ namespace HyperFractal.Tests
         [Fact]
         public void ShowsTheThreePanelsAndTheLoggerWritesToTheLogPanel()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Assert.Equal(3, form.dockPanel.Contents.Count);
                 foreach (DockContent panel in new DockContent[] { form._paintControl, form._loggerControl, form._navigationControl })
@@ -19,7 +19,7 @@ namespace HyperFractal.Tests
                 }
                 Logger.I.WriteLine("a line for the log panel");
                 Ui.WaitFor(() => form._loggerControl.LoggerTextBox.Text.Contains("a line for the log panel"));
-            }
+            });
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using HyperFractal.Controls;
 using HyperFractal.Entity;
 using OpenTK;
 using Xunit;
@@ -26,7 +25,7 @@ namespace HyperFractal.Tests
         [Fact]
         public void EachShadingGivesItsOwnColoursAndLinearSpansRedOverX()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 form.shadowsMenuItem.PerformClick();
@@ -39,13 +38,13 @@ namespace HyperFractal.Tests
                 List<Point3d> points = Points();
                 Assert.Equal(0, points.OrderBy(p => p.x).First().r);
                 Assert.Equal(255, points.OrderBy(p => p.x).Last().r);
-            }
+            });
         }
 
         [Fact]
         public void ShadowsDarkenPointsOnlyWhileChecked()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 ToolStripItem linear = Ui.Item(form.shadingMenuItem, "Linear");
@@ -58,13 +57,13 @@ namespace HyperFractal.Tests
                 int[] shaded = Points().Select(p => (int) p.r).ToArray();
                 Assert.All(Enumerable.Range(0, plain.Length), i => Assert.True(shaded[i] <= plain[i]));
                 Assert.Contains(Enumerable.Range(0, plain.Length), i => shaded[i] < plain[i]);
-            }
+            });
         }
 
         [Fact]
         public void InvertFlipsTheColoursAndTwiceRestoresThem()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 Ui.Item(form.shadingMenuItem, "Linear").PerformClick();
@@ -75,13 +74,13 @@ namespace HyperFractal.Tests
                 Assert.Equal(255 - red, point.r);
                 form.invertColorsMenuItem.PerformClick();
                 Assert.Equal(before, Colours());
-            }
+            });
         }
 
         [Fact]
         public void SaveImageWritesThePictureOnScreenAsAPng()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 Ui.Item(form.shadingMenuItem, "Linear").PerformClick();
@@ -96,13 +95,13 @@ namespace HyperFractal.Tests
                     Assert.Equal(Color.FromArgb(centre.r, centre.g, centre.b).ToArgb(), image.GetPixel(20, 20).ToArgb());
                 }
                 File.Delete(file);
-            }
+            });
         }
 
         [Fact]
         public void TheStatusBarShowsThePointUnderTheCursor()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 Control canvas = form._paintControl.Controls[0];
@@ -111,38 +110,38 @@ namespace HyperFractal.Tests
                 Ui.WaitFor(() => form.PointsCoord.StartsWith(centre.x.ToString("F15") + "; "));
                 Cursor.Position = canvas.PointToScreen(new Point(1, 1));
                 Ui.WaitFor(() => form.PointsCoord == "x; y; z");
-            }
+            });
         }
 
         [Fact]
         public void NormalBy3DotGivesTheUnitCrossProduct()
         {
-            using (PaintControl paint = new PaintControl())
+            Ui.Run(form =>
             {
-                Vector3d n = paint.NormalBy3Dot(new Point3d(), new Point3d { x = 1 }, new Point3d { y = 1 });
+                Vector3d n = form._paintControl.NormalBy3Dot(new Point3d(), new Point3d { x = 1 }, new Point3d { y = 1 });
                 Assert.Equal(new Vector3d(0, 0, 1), n);
-            }
+            });
         }
 
         [Fact]
         public void FindNormalsLeavesBorderPointsWithoutANormal()
         {
-            Entity.Render render = GSpot.I.CurrentRender;
-            render.Resolution = 5;
-            render.ZBuffer = new Point3d[25];
-            for (int i = 0; i < 25; i++)
-                render.ZBuffer[i] = new Point3d { x = i % 5, y = i / 5, IsNormalPresent = true };
-            using (PaintControl paint = new PaintControl())
+            Ui.Run(form =>
             {
-                paint.FindNormals();
-            }
-            for (int i = 0; i < 25; i++)
-            {
-                bool border = i % 5 == 0 || i % 5 == 4 || i / 5 == 0 || i / 5 == 4;
-                Assert.Equal(!border, render.ZBuffer[i].IsNormalPresent);
-                if (!border)
-                    Assert.Equal(1.0, Math.Abs(render.ZBuffer[i].n.Z), 9);
-            }
+                Entity.Render render = GSpot.I.CurrentRender;
+                render.Resolution = 5;
+                render.ZBuffer = new Point3d[25];
+                for (int i = 0; i < 25; i++)
+                    render.ZBuffer[i] = new Point3d { x = i % 5, y = i / 5, IsNormalPresent = true };
+                form._paintControl.FindNormals();
+                for (int i = 0; i < 25; i++)
+                {
+                    bool border = i % 5 == 0 || i % 5 == 4 || i / 5 == 0 || i / 5 == 4;
+                    Assert.Equal(!border, render.ZBuffer[i].IsNormalPresent);
+                    if (!border)
+                        Assert.Equal(1.0, Math.Abs(render.ZBuffer[i].n.Z), 9);
+                }
+            });
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using HyperFractal.Entity;
 using HyperFractal.Entity.Fractals;
 using Xunit;
@@ -10,7 +11,7 @@ namespace HyperFractal.Tests
         [Fact]
         public void ChoosingAFractalMakesItCurrentAndTheGridsFollowIt()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Assert.Equal(GSpot.I.SupportedFractals.Count, form.fractalComboBox.Items.Count);
                 form.fractalComboBox.SelectedIndex = 4;
@@ -19,13 +20,13 @@ namespace HyperFractal.Tests
                 Assert.Same(sponge, form.fractalPropertyGrid.SelectedObject);
                 Assert.Same(sponge.View, form.viewPropertyGrid.SelectedObject);
                 Assert.Same(GSpot.I.CurrentRender, form.renderPropertyGrid.SelectedObject);
-            }
+            });
         }
 
         [Fact]
         public void StartRendersTheChosenFractalIntoTheBuffer()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Ui.Render(form);
                 Point3d[] buffer = GSpot.I.CurrentRender.ZBuffer;
@@ -36,25 +37,25 @@ namespace HyperFractal.Tests
                 Assert.Null(buffer[39 * 40]);
                 Assert.Null(buffer[39 + 39 * 40]);
                 Assert.Contains("Render ended", form._loggerControl.LoggerTextBox.Text);
-            }
+            });
         }
 
         [Fact]
         public void StopEndsALongRenderEarly()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 // With this many depth layers a whole render would take many minutes.
                 GSpot.I.CurrentRender.Resolution = 600;
                 GSpot.I.CurrentRender.Steps = 100000;
                 form.startMenuItem.PerformClick();
-                Ui.WaitFor(() => GSpot.I.CurrentRender.IsRendering());
+                Ui.WaitFor(() => GSpot.I.CurrentRender.ThreadsIsRender.All(rendering => rendering));
                 DateTime stopped = DateTime.Now;
                 form.stopMenuItem.PerformClick();
                 Ui.WaitFor(() => !form.refreshTimer.Enabled);
                 Assert.True(DateTime.Now - stopped < TimeSpan.FromSeconds(10));
                 Assert.False(GSpot.I.CurrentRender.IsRendering());
-            }
+            });
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace HyperFractal.Tests
             try
             {
                 Environment.CurrentDirectory = folder;
-                using (MainForm form = Ui.Open())
+                Ui.Run(form =>
                 {
                     GSpot.I.CurrentRender.Resolution = 77;
                     bulb.Power = 5;
@@ -40,7 +40,7 @@ namespace HyperFractal.Tests
                     form.LoadSettings(Path.Combine(folder, "missing.hfp"));
                     Assert.Equal(77, GSpot.I.CurrentRender.Resolution);
                     Assert.Equal(5, bulb.Power);
-                }
+                });
             }
             finally
             {
@@ -58,7 +58,7 @@ namespace HyperFractal.Tests
             FJuliabulb julia = (FJuliabulb) GSpot.I.SupportedFractals[1];
             File.WriteAllText(file, "[Render]\nresolution = x\nsteps = x\nperspective = x\nprojection = x\n"
                 + "[Mandelbulb]\niterations = x\nzoom = x\npower = x\n[Juliabulb]\nbail = x\n");
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 form.LoadSettings(file);
                 Entity.Render render = GSpot.I.CurrentRender;
@@ -70,7 +70,7 @@ namespace HyperFractal.Tests
                 Assert.Equal(1.5, bulb.View.Zoom);
                 Assert.Equal(8, bulb.Power);
                 Assert.Equal(1.5, julia.Bail);
-            }
+            });
             julia.Bail = 4;
             File.Delete(file);
         }
@@ -78,7 +78,7 @@ namespace HyperFractal.Tests
         [Fact]
         public void ViewCommandsHideAndShowThePanelsAndTheirCheckMarksFollow()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 Assert.True(form.LogMenuItem.Checked);
                 form.LogMenuItem.PerformClick();
@@ -93,13 +93,13 @@ namespace HyperFractal.Tests
                 Assert.False(form.RenderViewMenuItem.Checked);
                 form.RenderViewMenuItem.PerformClick();
                 Assert.True(form.RenderViewMenuItem.Checked);
-            }
+            });
         }
 
         [Fact]
         public void AboutOpensAndItsCloseButtonClosesIt()
         {
-            using (MainForm form = Ui.Open())
+            Ui.Run(form =>
             {
                 bool opened = false;
                 Timer closer = new Timer { Interval = 100 };
@@ -117,7 +117,7 @@ namespace HyperFractal.Tests
                 closer.Dispose();
                 Assert.True(opened);
                 Assert.Empty(Application.OpenForms.OfType<AboutForm>());
-            }
+            });
         }
     }
 }

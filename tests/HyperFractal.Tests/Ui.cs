@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using HyperFractal.Entity;
@@ -10,24 +12,64 @@ using Xunit;
 
 namespace HyperFractal.Tests
 {
+    /// <summary>
+    /// Runs the tests on one UI thread, as the program runs, against one main window created as
+    /// the entry point creates it.
+    /// </summary>
     internal static class Ui
     {
-        /// <summary>
-        /// Opens the main window as the entry point does, with the Mandelbulb chosen and small,
-        /// default render settings.
-        /// </summary>
-        public static MainForm Open()
+        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+        private static MainForm _form;
+
+        static Ui()
         {
-            Entity.Render render = GSpot.I.CurrentRender;
-            render.Resolution = 40;
-            render.Steps = 50;
-            render.Perspective = 0.002;
-            render.Projection = Entity.Render.ProjectionType.ThreePoint;
-            MainForm form = new MainForm();
-            form.Show();
-            form.fractalComboBox.SelectedIndex = 0;
-            Application.DoEvents();
-            return form;
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in Work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>
+        /// Runs a test with the Mandelbulb chosen, shadows on and small default render settings.
+        /// </summary>
+        public static void Run(Action<MainForm> test)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                Work.Add(() =>
+                {
+                    try
+                    {
+                        if (_form == null)
+                        {
+                            _form = new MainForm();
+                            _form.Show();
+                        }
+                        Entity.Render render = GSpot.I.CurrentRender;
+                        render.Resolution = 40;
+                        render.Steps = 50;
+                        render.Perspective = 0.002;
+                        render.Projection = Entity.Render.ProjectionType.ThreePoint;
+                        _form.fractalComboBox.SelectedIndex = 0;
+                        _form.shadowsMenuItem.Checked = true;
+                        Application.DoEvents();
+                        test(_form);
+                    }
+                    catch (Exception exception)
+                    {
+                        error = ExceptionDispatchInfo.Capture(exception);
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+                error.Throw();
         }
 
         public static void WaitFor(Func<bool> done)
