@@ -99,6 +99,16 @@ namespace HyperFractal
             this.fractalPropertyGrid.Refresh();
             this.viewPropertyGrid.Refresh();
             this.renderPropertyGrid.Refresh();
+            this.ResolutionChanged();
+        }
+
+        /// <summary>
+        /// Drops the last render's buffer, which holds the old Resolution squared points, and
+        /// sizes the canvas to the new Resolution; the view stays blank until the next Start.
+        /// </summary>
+        private void ResolutionChanged()
+        {
+            GSpot.I.CurrentRender.ZBuffer = null;
             this._paintControl.ResizeCanvas();
         }
 
@@ -125,6 +135,14 @@ namespace HyperFractal
         {
             GSpot.I.CurrentFractal = (Fractal) this.fractalComboBox.SelectedItem;
             this.ShowSettings();
+        }
+
+        private void renderPropertyGrid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
+        {
+            if (e.ChangedItem.PropertyDescriptor.Name == "Resolution")
+            {
+                this.ResolutionChanged();
+            }
         }
 
         private void saveSettingsMenuItem_Click(object sender, EventArgs e)
@@ -288,6 +306,7 @@ namespace HyperFractal
             this.fractalPropertyGrid = new PropertyGrid();
             this.viewPropertyGrid = new PropertyGrid();
             this.renderPropertyGrid = new PropertyGrid();
+            this.renderPropertyGrid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.renderPropertyGrid_PropertyValueChanged);
             this.settingsTabControl = new TabControl();
             this.settingsTabControl.Dock = DockStyle.Fill;
             string[] tabNames = { "Fractal", "View", "Render" };

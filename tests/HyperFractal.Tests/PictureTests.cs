@@ -114,6 +114,30 @@ namespace HyperFractal.Tests
         }
 
         [Fact]
+        public void ANewResolutionLeavesABlankCanvasUntilTheNextStart()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "[Render]\nresolution = 80\n");
+            Ui.Run(form =>
+            {
+                Ui.Render(form);
+                form.LoadSettings(file);
+                Control canvas = form._paintControl.Controls[0];
+                Cursor.Position = canvas.PointToScreen(new Point(60, 60));
+                for (int i = 0; i < 20; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                Assert.Equal("x; y; z", form.PointsCoord);
+                Ui.Item(form.shadingMenuItem, "Light").PerformClick();
+                Ui.Render(form);
+                Assert.Equal(80 * 80, GSpot.I.CurrentRender.ZBuffer.Length);
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
         public void NormalBy3DotGivesTheUnitCrossProduct()
         {
             Ui.Run(form =>
