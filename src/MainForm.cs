@@ -189,7 +189,7 @@ namespace HyperFractal
             {
                 return;
             }
-            // Resolution may have changed since the last render.
+            // A fresh canvas: DrawPoints skips empty cells, so the last picture would show through.
             this._paintControl.ResizeCanvas();
             GSpot.I.CurrentRender.RenderStart();
             this.refreshTimer.Start();
