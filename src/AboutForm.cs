@@ -198,7 +198,9 @@ namespace HyperFractal
                 Color color = Color.FromArgb((int) (this.rnd.NextDouble() * 100.0), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)));
                 SolidBrush brush = new SolidBrush(color);
                 graphics.FillEllipse(brush, (base.ClientSize.Width / 2) + ((float) this.x), (base.ClientSize.Height / 2) + ((float) this.y), (float) num, (float) num);
+                brush.Dispose();
             }
+            graphics.Dispose();
         }
 
         private void callaroLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

@@ -172,7 +172,7 @@ namespace HyperFractal.Controls
         private void saveLogToolStripButton_Click(object sender, EventArgs e)
         {
             if (saveLogFileDialog.ShowDialog() == DialogResult.OK)
-                richTextBox.SaveFile(saveLogFileDialog.FileName);
+                richTextBox.SaveFile(saveLogFileDialog.FileName, RichTextBoxStreamType.PlainText);
         }
 
         private void CheckAutoScroll()

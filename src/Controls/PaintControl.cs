@@ -34,6 +34,8 @@ namespace HyperFractal.Controls
         {
             // One bitmap pixel per buffer cell. Call this again whenever Resolution changes, so
             // the bitmap, the panel and the buffer indexing agree.
+            _backG?.Dispose();
+            _backB?.Dispose();
             _backB = new Bitmap(GSpot.I.CurrentRender.Resolution, GSpot.I.CurrentRender.Resolution);
             _backG = Graphics.FromImage(_backB);
             canvasPanel.Width = GSpot.I.CurrentRender.Resolution;
@@ -76,11 +78,15 @@ namespace HyperFractal.Controls
             for (int y = 0; y < res; y++)
                 for (int x = 0; x < res; x++)
                 {
-                    // Clears the flag everywhere first, because the second pass never visits
-                    // border rows and columns and would leave their old flags set.
+                    // Clears the flag and the normal everywhere first, because the second pass
+                    // never visits border rows and columns and would leave their old flags set,
+                    // and a point whose first neighbour pair is missing adds onto its normal.
                     Point3d p = GSpot.I.CurrentRender.ZBuffer[x + y * res];
                     if (p != null)
+                    {
                         p.IsNormalPresent = false;
+                        p.n = Vector3d.Zero;
+                    }
                 }
 
             int normalsCount = 0;
@@ -422,9 +428,10 @@ namespace HyperFractal.Controls
                 return;
             }
 
-            // The panel is sized to Resolution in ResizeCanvas, so a cursor position maps directly
-            // to a buffer cell.
-            Point3d p = GSpot.I.CurrentRender.ZBuffer[e.X + e.Y * GSpot.I.CurrentRender.Resolution];
+            // The panel is sized to Resolution in ResizeCanvas, so a cursor position over it maps
+            // directly to a buffer cell; a drag with a button held can carry the cursor outside.
+            int res = GSpot.I.CurrentRender.Resolution;
+            Point3d p = e.X >= 0 && e.Y >= 0 && e.X < res && e.Y < res ? GSpot.I.CurrentRender.ZBuffer[e.X + e.Y * res] : null;
             if (p != null)
             {
                 // Shows 15 decimals, so nearby points remain distinguishable in the status text.

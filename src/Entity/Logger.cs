@@ -38,13 +38,15 @@ namespace HyperFractal.Entity
                 if (_loggerControl == null)
                     return;
                 // BeginInvoke throws if the control's handle is not yet created or is disposed;
-                // the empty catch drops that message instead.
+                // the empty catch drops that message instead. The time is taken here, when the
+                // message is logged, not when the UI thread appends it.
+                string time = TimeNow;
                 _loggerControl.BeginInvoke((MethodInvoker) (() =>
                     {
                         var b = _loggerControl.LoggerTextBox;
                         // Replacing Text on every append copies the whole log, so each write costs
                         // grows with the log's size.
-                        b.Text += TimeNow + text;
+                        b.Text += time + text;
                     }));
             }
             catch
@@ -56,10 +58,11 @@ namespace HyperFractal.Entity
             {
                 if (_loggerControl == null)
                     return;
+                string time = TimeNow;
                 _loggerControl.BeginInvoke((MethodInvoker) (() =>
                     {
                         var b = _loggerControl.LoggerTextBox;
-                        b.Text += TimeNow + text + Environment.NewLine;
+                        b.Text += time + text + Environment.NewLine;
                     }));
             }
             catch

@@ -60,9 +60,15 @@ namespace HyperFractal.Entity
         {
             // Goes through the shared current render rather than this instance, so the flag is
             // cleared on whatever render is current.
-            GSpot.I.CurrentRender.ThreadsIsRender[threadId] = false;
-            // Only the last worker to finish sees no running threads and asks the form to stop.
-            if (!IsRendering())
+            // Clearing the flag and checking the others under one lock lets only the last worker to
+            // finish see no running threads and ask the form to stop.
+            bool last;
+            lock (ThreadsIsRender)
+            {
+                GSpot.I.CurrentRender.ThreadsIsRender[threadId] = false;
+                last = !IsRendering();
+            }
+            if (last)
             {
                 try
                 {
@@ -217,7 +223,7 @@ namespace HyperFractal.Entity
                     break;
                 case "steps":
                     if (!int.TryParse(value, out this._stepsZ))
-                        this._stepsZ = 200;
+                        this._stepsZ = 50;
                     break;
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using HyperFractal.Entity;
 using OpenTK;
@@ -110,6 +111,11 @@ namespace HyperFractal.Tests
                 Ui.WaitFor(() => form.PointsCoord.StartsWith(centre.x.ToString("F15") + "; "));
                 Cursor.Position = canvas.PointToScreen(new Point(1, 1));
                 Ui.WaitFor(() => form.PointsCoord == "x; y; z");
+
+                // A drag carries the cursor past the canvas's edge.
+                typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.Left, 0, 20, 45, 0) });
+                Assert.Equal("x; y; z", form.PointsCoord);
             });
         }
 
@@ -165,6 +171,13 @@ namespace HyperFractal.Tests
                     if (!border)
                         Assert.Equal(1.0, Math.Abs(render.ZBuffer[i].n.Z), 9);
                 }
+
+                // The centre's upper-left neighbour pair is missing, and its normal is the one a
+                // call on other neighbours left: the new normal must not lean on it.
+                render.ZBuffer[6] = null;
+                render.ZBuffer[12].n = new Vector3d(1, 0, 0);
+                form._paintControl.FindNormals();
+                Assert.Equal(1.0, Math.Abs(render.ZBuffer[12].n.Z), 9);
             });
         }
     }

@@ -80,6 +80,15 @@ namespace HyperFractal.Tests
                 Assert.True(fractal.IsInSet(cases[i].In[0], cases[i].In[1], cases[i].In[2]), fractal.Name);
                 Assert.False(fractal.IsInSet(cases[i].Out[0], cases[i].Out[1], cases[i].Out[2]), fractal.Name);
             }
+
+            // The Mandelbox's ball fold grows a vector inside the minimum radius by fixedRadius² /
+            // minRadius², and inside the fixed radius by fixedRadius² / r².
+            FMandelbox box = (FMandelbox) GSpot.I.SupportedFractals[3];
+            Assert.False(box.IsInSet(0.495, 0, 0));
+            box.FixedRadius = 1.5;
+            bool inside = box.IsInSet(-3.39, 0, 0);
+            box.FixedRadius = 1;
+            Assert.False(inside);
         }
 
         [Fact]
@@ -90,6 +99,8 @@ namespace HyperFractal.Tests
             int threads = render.ThreadsCount;
             int resolution = 10 * threads + 1;
             render.Projection = Entity.Render.ProjectionType.ZeroPoint;
+            // So close in, every pixel looks at the bulb, the rows left over after the bands too.
+            fractal.View.Zoom = 0.05;
             Point3d[] buffer = new Point3d[resolution * resolution];
             for (int threadId = 0; threadId < threads; threadId++)
             {
@@ -112,7 +123,8 @@ namespace HyperFractal.Tests
                     Assert.Equal(-fractal.View.Zoom + column * step, p.x, 9);
                 }
             }
-            Assert.True(points > resolution);
+            Assert.Equal(resolution * resolution, points);
+            fractal.View.Zoom = 1.5;
         }
     }
 }

@@ -17,6 +17,8 @@ namespace HyperFractal.Tests
             Directory.CreateDirectory(folder);
             string working = Environment.CurrentDirectory;
             FMandelbulb bulb = (FMandelbulb) GSpot.I.SupportedFractals[0];
+            FQuadray quadray = (FQuadray) GSpot.I.SupportedFractals[5];
+            FMengerIFS menger = (FMengerIFS) GSpot.I.SupportedFractals[7];
             try
             {
                 Environment.CurrentDirectory = folder;
@@ -24,6 +26,9 @@ namespace HyperFractal.Tests
                 {
                     GSpot.I.CurrentRender.Resolution = 77;
                     bulb.Power = 5;
+                    quadray.Scale = 3;
+                    quadray.Bail = 50;
+                    menger.Bail = 12;
                     form.saveSettingsMenuItem.PerformClick();
                     string file = Path.Combine(folder, bulb.GetFilename() + ".hfp");
                     Assert.True(File.Exists(file));
@@ -31,9 +36,15 @@ namespace HyperFractal.Tests
 
                     GSpot.I.CurrentRender.Resolution = 88;
                     bulb.Power = 6;
+                    quadray.Scale = 2;
+                    quadray.Bail = 64;
+                    menger.Bail = 10;
                     form.LoadSettings(file);
                     Assert.Equal(77, GSpot.I.CurrentRender.Resolution);
                     Assert.Equal(5, bulb.Power);
+                    Assert.Equal(3, quadray.Scale);
+                    Assert.Equal(50, quadray.Bail);
+                    Assert.Equal(12, menger.Bail);
                     Assert.Equal(77, form._paintControl.Controls[0].Width);
 
                     // A missing file changes nothing.
@@ -45,6 +56,9 @@ namespace HyperFractal.Tests
             finally
             {
                 bulb.Power = 8;
+                quadray.Scale = 2;
+                quadray.Bail = 64;
+                menger.Bail = 10;
                 Environment.CurrentDirectory = working;
                 Directory.Delete(folder, true);
             }
@@ -63,13 +77,13 @@ namespace HyperFractal.Tests
                 form.LoadSettings(file);
                 Entity.Render render = GSpot.I.CurrentRender;
                 Assert.Equal(200, render.Resolution);
-                Assert.Equal(200, render.Steps);
+                Assert.Equal(50, render.Steps);
                 Assert.Equal(0.002, render.Perspective);
                 Assert.Equal(Entity.Render.ProjectionType.ZeroPoint, render.Projection);
                 Assert.Equal(10, bulb.Iterations);
                 Assert.Equal(1.5, bulb.View.Zoom);
                 Assert.Equal(8, bulb.Power);
-                Assert.Equal(1.5, julia.Bail);
+                Assert.Equal(4, julia.Bail);
             });
             julia.Bail = 4;
             File.Delete(file);

@@ -41,8 +41,8 @@ namespace HyperFractal.Entity.Fractals
         {
             _name = "Escape Time IFS";
             _minZ = -15;
-            // Constructor defaults differ from the field initialisers (scale 2, bail 1.5), which
-            // remain the fallbacks for unparsable saved values.
+            // Constructor defaults differ from the field initialisers (scale 2, bail 1.5); they are
+            // also the fallbacks for unparsable saved values.
             _scale = 1.3;
             _bail = 4;
             _iterations = 5;
@@ -137,13 +137,13 @@ namespace HyperFractal.Entity.Fractals
             switch (name)
             {
                 case "bail":
-                    // Unparsable values fall back to bail 1.5 and scale 2.0.
+                    // Unparsable values fall back to bail 4 and scale 1.3.
                     if (!double.TryParse(value, out _bail))
-                        _bail = 1.5;
+                        _bail = 4;
                         break;
                 case "scale":
                     if (!double.TryParse(value, out _scale))
-                        _scale = 2.0;
+                        _scale = 1.3;
                         break;
                 default:
                     break;

@@ -129,18 +129,18 @@ namespace HyperFractal.Entity.Fractals
             switch (name)
             {
                 case "bail":
-                    // A value that does not parse resets to the field initialiser default (bail
-                    // 1.5, power 8, re -1, im 0), not to the constructor defaults.
+                    // A value that does not parse resets to the constructor default (bail 4,
+                    // power 4, re -1.1, im 0).
                     if (!double.TryParse(value, out _bail))
-                        _bail = 1.5;
+                        _bail = 4;
                         break;
                 case "power":
                     if (!double.TryParse(value, out _power))
-                        _power = 8.0;
+                        _power = 4;
                         break;
                 case "re":
                     if (!double.TryParse(value, out _re))
-                        _re = -1.0;
+                        _re = -1.1;
                         break;
                 case "im":
                     if (!double.TryParse(value, out _im))

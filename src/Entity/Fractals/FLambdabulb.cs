@@ -138,7 +138,7 @@ namespace HyperFractal.Entity.Fractals
         }
 
         /// <summary>
-        /// If a value cannot be parsed, bail falls back to 1.5, not the 4.0 set in the constructor.
+        /// If a value cannot be parsed, it falls back to the value set in the constructor.
         /// </summary>
         public override void Deserialize(string name, string value)
         {
@@ -148,7 +148,7 @@ namespace HyperFractal.Entity.Fractals
                 case "bail":
                     if (!double.TryParse(value, out this._bail))
                     {
-                        this._bail = 1.5;
+                        this._bail = 4.0;
                     }
                     break;
 

@@ -24,8 +24,8 @@ namespace HyperFractal.Entity.Fractals
         {
             this._name = "Mandelbox";
             this._minZ = -15;
-            // Overrides the 1.5 set in the field declaration; the Deserialize fallback still uses
-            // 1.5.
+            // Overrides the 1.5 set in the field declaration; the Deserialize fallback uses 10000
+            // too.
             this._bail = 10000;
             this.View.Zoom = 15; this.View.CameraZ = 15;
         }
@@ -150,12 +150,13 @@ namespace HyperFractal.Entity.Fractals
                 double r2 = zn.Length;
                 if (r2 < _minRadius)
                 {
-                    zn = Vector3d.Multiply(zn, r2 / (_fixedRadius * _fixedRadius));
+                    zn = Vector3d.Multiply(zn, (_fixedRadius * _fixedRadius) / (_minRadius * _minRadius));
                 }
                 else if (r2 < _fixedRadius)
                 {
-                    // Divides by r squared, so a radius of 0.8 scales the vector by 1.5625.
-                    zn = Vector3d.Multiply(zn, 1 / (r2 * r2));
+                    // Scales by fixedRadius squared over r squared, so with a fixed radius of 1 a
+                    // radius of 0.8 scales the vector by 1.5625.
+                    zn = Vector3d.Multiply(zn, (_fixedRadius * _fixedRadius) / (r2 * r2));
                 }
 
                 // Each iteration scales by Scale, then adds back the starting point.
@@ -197,7 +198,7 @@ namespace HyperFractal.Entity.Fractals
             {
                 case "bail":
                     if (!double.TryParse(value, out _bail))
-                        _bail = 1.5;
+                        _bail = 10000;
                     break;
                 case "scale":
                     if (!double.TryParse(value, out _scale))

@@ -89,10 +89,6 @@ namespace HyperFractal.Entity.Fractals
             return true;
         }
 
-        /// <summary>
-        /// Only scale is read here. Bail is not written by Serialize, so it keeps its constructor
-        /// value after a load.
-        /// </summary>
         public override void Deserialize(string name, string value)
         {
             base.Deserialize(name, value);
@@ -102,6 +98,13 @@ namespace HyperFractal.Entity.Fractals
                     if (!double.TryParse(value, out this._scale))
                     {
                         this._scale = 3.0;
+                    }
+                    break;
+
+                case "bail":
+                    if (!double.TryParse(value, out this._bail))
+                    {
+                        this._bail = 10.0;
                     }
                     break;
             }
@@ -117,8 +120,9 @@ namespace HyperFractal.Entity.Fractals
             string str = string.Empty;
             string str2 = Environment.NewLine;
             str += base.Serialize();
-            str += "scale = ";
-            return (str + this.Scale + str2);
+            str += "scale = " + this.Scale + str2;
+            str += "bail = ";
+            return (str + this.Bail + str2);
         }
     }
 }

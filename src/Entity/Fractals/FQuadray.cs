@@ -77,12 +77,25 @@ namespace HyperFractal.Entity.Fractals
         {
             string res = string.Empty;
             res += base.Serialize();
+            res += "scale = " + Scale + Environment.NewLine;
+            res += "bail = " + Bail + Environment.NewLine;
             return res;
         }
 
         public override void Deserialize(string name, string value)
         {
             base.Deserialize(name, value);
+            switch (name)
+            {
+                case "scale":
+                    if (!double.TryParse(value, out _scale))
+                        _scale = 2;
+                    break;
+                case "bail":
+                    if (!double.TryParse(value, out _bail))
+                        _bail = 64;
+                    break;
+            }
         }
 
         /// <summary>

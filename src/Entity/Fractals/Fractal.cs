@@ -73,15 +73,17 @@ namespace HyperFractal.Entity.Fractals
 
         /// <summary>
         /// Each thread renders its own band of rows into a private buffer and copies that band, of
-        /// length rows times resolution, into ZBuffer at offset length * threadId. Example:
+        /// length rows times resolution, into ZBuffer at the band's first row. Example:
         /// resolution 800 with 4 threads gives 200 rows per band and length 160000, so thread 2
-        /// covers rows 400 to 599 and writes from index 320000.
+        /// covers rows 400 to 599 and writes from index 320000. The last band also takes the rows
+        /// left over when resolution is not a multiple of the thread count.
         /// </summary>
         public void Generate(int threadId, int resolution, int steps, Point3d[] ZBuffer)
         {
             GSpot.I.CurrentRender.ThreadsIsRender[threadId] = true;
             Logger.I.WriteLine("Thread " + threadId.ToString() + " started");
-            int length = (resolution / GSpot.I.CurrentRender.ThreadsCount) * resolution;
+            int rows = resolution / GSpot.I.CurrentRender.ThreadsCount;
+            int length = (threadId == GSpot.I.CurrentRender.ThreadsCount - 1 ? resolution - rows * threadId : rows) * resolution;
             Point3d[] buffer = new Point3d[length];
             // The view spans from -Zoom to +Zoom on each axis. Example: Zoom 1.5 at resolution 600
             // gives 0.005 per pixel, and 300 steps gives a depth step of 0.01.
@@ -118,7 +120,7 @@ namespace HyperFractal.Entity.Fractals
             transform = Matrix4d.Mult(transform, translation);
             transform = Matrix4d.Mult(transform, world);
             int firstRow = (resolution / GSpot.I.CurrentRender.ThreadsCount) * threadId;
-            int lastRow = firstRow + (resolution / GSpot.I.CurrentRender.ThreadsCount);
+            int lastRow = firstRow + length / resolution;
             // This is the growth of the sampling window per depth layer. ThreePoint adds it on
             // every layer so deeper layers cover a wider area, while ZeroPoint keeps the scale
             // fixed at 1.
@@ -220,7 +222,7 @@ namespace HyperFractal.Entity.Fractals
                     // apart.
                     lock (ZBuffer)
                     {
-                        Array.Copy(buffer, 0, ZBuffer, length * threadId, length);
+                        Array.Copy(buffer, 0, ZBuffer, firstRow * resolution, length);
                     }
                 }
             }
