@@ -119,7 +119,7 @@ namespace HyperFractal.Entity.Fractals
             transform = Matrix4d.Mult(transform, rotationX);
             transform = Matrix4d.Mult(transform, translation);
             transform = Matrix4d.Mult(transform, world);
-            int firstRow = (resolution / GSpot.I.CurrentRender.ThreadsCount) * threadId;
+            int firstRow = rows * threadId;
             int lastRow = firstRow + length / resolution;
             // This is the growth of the sampling window per depth layer. ThreePoint adds it on
             // every layer so deeper layers cover a wider area, while ZeroPoint keeps the scale
