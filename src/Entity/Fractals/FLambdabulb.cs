@@ -80,18 +80,18 @@ namespace HyperFractal.Entity.Fractals
 
         /// <summary>
         /// Raises a point to _power by raising its radius to that power and multiplying both of its
-        /// angles by it. A zero vector makes a / x equal 0/0, which gives NaN.
+        /// angles by it. A zero vector makes a.Z / radius equal 0/0, which gives NaN.
         /// </summary>
         public Vector3d TriplexPow(Vector3d a)
         {
-            double x = Math.Sqrt(((a.X * a.X) + (a.Y * a.Y)) + (a.Z * a.Z));
-            double y = Math.Atan2(a.Y, a.X);
-            double z = Math.Asin(a.Z / x);
-            x = Math.Pow(x, this._power);
-            y *= this._power;
-            z *= this._power;
-            double planar = Math.Cos(z) * x;
-            return new Vector3d(planar * Math.Cos(y), planar * Math.Sin(y), x * Math.Sin(z));
+            double radius = Math.Sqrt(((a.X * a.X) + (a.Y * a.Y)) + (a.Z * a.Z));
+            double theta = Math.Atan2(a.Y, a.X);
+            double phi = Math.Asin(a.Z / radius);
+            radius = Math.Pow(radius, this._power);
+            theta *= this._power;
+            phi *= this._power;
+            double planar = Math.Cos(phi) * radius;
+            return new Vector3d(planar * Math.Cos(theta), planar * Math.Sin(theta), radius * Math.Sin(phi));
         }
 
         /// <summary>

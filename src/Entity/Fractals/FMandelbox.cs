@@ -147,16 +147,16 @@ namespace HyperFractal.Entity.Fractals
 
                 // Length is the plain radius, not its square, and it is the value compared against
                 // both radii.
-                double r2 = zn.Length;
-                if (r2 < _minRadius)
+                double radius = zn.Length;
+                if (radius < _minRadius)
                 {
                     zn = Vector3d.Multiply(zn, (_fixedRadius * _fixedRadius) / (_minRadius * _minRadius));
                 }
-                else if (r2 < _fixedRadius)
+                else if (radius < _fixedRadius)
                 {
                     // Scales by fixedRadius squared over r squared, so with a fixed radius of 1 a
                     // radius of 0.8 scales the vector by 1.5625.
-                    zn = Vector3d.Multiply(zn, (_fixedRadius * _fixedRadius) / (r2 * r2));
+                    zn = Vector3d.Multiply(zn, (_fixedRadius * _fixedRadius) / (radius * radius));
                 }
 
                 // Each iteration scales by Scale, then adds back the starting point.

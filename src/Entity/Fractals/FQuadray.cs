@@ -57,12 +57,12 @@ namespace HyperFractal.Entity.Fractals
                 double y2 = y * y;
                 double w2 = w * w;
                 double z2 = z * z;
-                double xyz = _scale * w * z;
-                double w2x2 = _scale * x * y;
-                double xn = x2 - y2 + xyz + ctn1;
-                double yn = y2 - x2 + xyz + ctn2;
-                double zn = z2 - w2 + w2x2 + ctn3;
-                double wn = w2 - z2 + w2x2 + ctn4;
+                double wz = _scale * w * z;
+                double xy = _scale * x * y;
+                double xn = x2 - y2 + wz + ctn1;
+                double yn = y2 - x2 + wz + ctn2;
+                double zn = z2 - w2 + xy + ctn3;
+                double wn = w2 - z2 + xy + ctn4;
                 x = xn; y = yn; z = zn; w = wn;
                 double r2 = x * x + y * y + z * z + w * w;
 
