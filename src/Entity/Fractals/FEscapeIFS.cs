@@ -121,14 +121,14 @@ namespace HyperFractal.Entity.Fractals
         
         public override string Serialize()
         {
-            var out_ = string.Empty;
+            var serialize = string.Empty;
             var newLine = Environment.NewLine;
 
-            out_ += base.Serialize();
-            out_ += "bail = " + Bail + newLine;
-            out_ += "scale = " + Scale + newLine;
+            serialize += base.Serialize();
+            serialize += "bail = " + Bail + newLine;
+            serialize += "scale = " + Scale + newLine;
 
-            return out_;
+            return serialize;
         }
 
         public override void Deserialize(string name, string value)

@@ -108,16 +108,16 @@ namespace HyperFractal.Entity.Fractals
         /// </summary>
         public override string Serialize()
         {
-            var out_ = string.Empty;
+            var serialize = string.Empty;
             var newLine = Environment.NewLine;
 
-            out_ += base.Serialize();
-            out_ += "power = " + Power + newLine;
-            out_ += "bail = " + Bail + newLine;
-            out_ += "re = " + _re + newLine;
-            out_ += "im = " + _im + newLine;
+            serialize += base.Serialize();
+            serialize += "power = " + Power + newLine;
+            serialize += "bail = " + Bail + newLine;
+            serialize += "re = " + _re + newLine;
+            serialize += "im = " + _im + newLine;
             
-            return out_;
+            return serialize;
         }
         
         /// <summary>

@@ -186,17 +186,17 @@ namespace HyperFractal.Entity.Fractals
         /// </summary>
         public override string Serialize()
         {
-            string str = string.Empty;
-            string str2 = Environment.NewLine;
-            str += base.Serialize();
-            str += "power = ";
-            str = str + this.Power + str2;
-            str += "bail = ";
-            str = str + this.Bail + str2;
-            str += "re = ";
-            str = str + this._re + str2;
-            str += "im = ";
-            return (str + this._im + str2);
+            string serialize = string.Empty;
+            string newLine = Environment.NewLine;
+            serialize += base.Serialize();
+            serialize += "power = ";
+            serialize = serialize + this.Power + newLine;
+            serialize += "bail = ";
+            serialize = serialize + this.Bail + newLine;
+            serialize += "re = ";
+            serialize = serialize + this._re + newLine;
+            serialize += "im = ";
+            return (serialize + this._im + newLine);
         }
     }
 }

@@ -109,13 +109,13 @@ namespace HyperFractal.Entity.Fractals
 
         public override string Serialize()
         {
-            string str = string.Empty;
-            string str2 = Environment.NewLine;
-            str += base.Serialize();
-            str += "power = ";
-            str = str + this.Power + str2;
-            str += "bail = ";
-            return (str + this.Bail + str2);
+            string serialize = string.Empty;
+            string newLine = Environment.NewLine;
+            serialize += base.Serialize();
+            serialize += "power = ";
+            serialize = serialize + this.Power + newLine;
+            serialize += "bail = ";
+            return (serialize + this.Bail + newLine);
         }
     }
 }

@@ -117,12 +117,12 @@ namespace HyperFractal.Entity.Fractals
 
         public override string Serialize()
         {
-            string str = string.Empty;
-            string str2 = Environment.NewLine;
-            str += base.Serialize();
-            str += "scale = " + this.Scale + str2;
-            str += "bail = ";
-            return (str + this.Bail + str2);
+            string serialize = string.Empty;
+            string newLine = Environment.NewLine;
+            serialize += base.Serialize();
+            serialize += "scale = " + this.Scale + newLine;
+            serialize += "bail = ";
+            return (serialize + this.Bail + newLine);
         }
     }
 }

@@ -81,11 +81,11 @@ namespace HyperFractal.Entity.Fractals
 
         public override string Serialize()
         {
-            string str = string.Empty;
-            string str2 = Environment.NewLine;
-            str += base.Serialize();
-            str += "scale = ";
-            return (str + this.Scale + str2);
+            string serialize = string.Empty;
+            string newLine = Environment.NewLine;
+            serialize += base.Serialize();
+            serialize += "scale = ";
+            return (serialize + this.Scale + newLine);
         }
     }
 }

@@ -330,32 +330,32 @@ namespace HyperFractal.Entity.Fractals
         /// </summary>
         public virtual string Serialize()
         {
-            string str = string.Empty;
-            string str2 = Environment.NewLine;
-            str = str + "[" + this.Name + "]" + str2;
-            str = str + "creator = " + this.Creator + str2;
-            str += "iterations = ";
-            str = str + this.Iterations + str2;
-            str += "world-rotate-x = ";
-            str = str + this.View.WorldRotateX + str2;
-            str += "world-rotate-y = ";
-            str = str + this.View.WorldRotateY + str2;
-            str += "world-rotate-z = ";
-            str = str + this.View.WorldRotateZ + str2;
-            str += "zoom = ";
-            str = str + this.View.Zoom + str2;
-            str += "camera-x = ";
-            str = str + this.View.CameraX + str2;
-            str += "camera-y = ";
-            str = str + this.View.CameraY + str2;
-            str += "camera-z = ";
-            str = str + this.View.CameraZ + str2;
-            str += "camera-rotate-x = ";
-            str = str + this.View.CameraRotateX + str2;
-            str += "camera-rotate-y = ";
-            str = str + this.View.CameraRotateY + str2;
-            str += "camera-rotate-z = ";
-            return (str + this.View.CameraRotateZ + str2);
+            string serialize = string.Empty;
+            string newLine = Environment.NewLine;
+            serialize = serialize + "[" + this.Name + "]" + newLine;
+            serialize = serialize + "creator = " + this.Creator + newLine;
+            serialize += "iterations = ";
+            serialize = serialize + this.Iterations + newLine;
+            serialize += "world-rotate-x = ";
+            serialize = serialize + this.View.WorldRotateX + newLine;
+            serialize += "world-rotate-y = ";
+            serialize = serialize + this.View.WorldRotateY + newLine;
+            serialize += "world-rotate-z = ";
+            serialize = serialize + this.View.WorldRotateZ + newLine;
+            serialize += "zoom = ";
+            serialize = serialize + this.View.Zoom + newLine;
+            serialize += "camera-x = ";
+            serialize = serialize + this.View.CameraX + newLine;
+            serialize += "camera-y = ";
+            serialize = serialize + this.View.CameraY + newLine;
+            serialize += "camera-z = ";
+            serialize = serialize + this.View.CameraZ + newLine;
+            serialize += "camera-rotate-x = ";
+            serialize = serialize + this.View.CameraRotateX + newLine;
+            serialize += "camera-rotate-y = ";
+            serialize = serialize + this.View.CameraRotateY + newLine;
+            serialize += "camera-rotate-z = ";
+            return (serialize + this.View.CameraRotateZ + newLine);
         }
     }
 }
