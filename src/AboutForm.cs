@@ -181,15 +181,15 @@ namespace HyperFractal
             }
             // Dot size grows with the radius: at r = 189 on a 378-pixel-wide client it lies in [0,
             // 30).
-            double num = this.rnd.NextDouble() * ((60.0 * this.r) / ((double) base.ClientSize.Width));
-            int num2 = 4;
-            // A full turn split into num2 parts; with 4 each part is a quarter turn.
-            double num3 = 6.2831853071795862 / ((double) num2);
-            for (int i = 0; i < num2; i++)
+            double dotSize = this.rnd.NextDouble() * ((60.0 * this.r) / base.ClientSize.Width);
+            int dotCount = 4;
+            // A full turn split into dotCount parts; with 4 each part is a quarter turn.
+            double turnPart = 6.2831853071795862 / dotCount;
+            for (int i = 0; i < dotCount; i++)
             {
                 // The angle accumulates, so each dot advances 0.1 radian plus i quarter turns from
                 // the previous one, and the radius grows by one pixel per dot.
-                this.a += 0.1 + (num3 * i);
+                this.a += 0.1 + (turnPart * i);
                 this.r += 1.0;
                 this.x = Math.Cos(this.a) * this.r;
                 this.y = Math.Sin(this.a) * this.r;
@@ -197,7 +197,7 @@ namespace HyperFractal
                 // translucent dots.
                 Color color = Color.FromArgb((int) (this.rnd.NextDouble() * 100.0), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)), 0x7f + ((int) (this.rnd.NextDouble() * 127.0)));
                 SolidBrush brush = new SolidBrush(color);
-                graphics.FillEllipse(brush, (base.ClientSize.Width / 2) + ((float) this.x), (base.ClientSize.Height / 2) + ((float) this.y), (float) num, (float) num);
+                graphics.FillEllipse(brush, (base.ClientSize.Width / 2) + ((float) this.x), (base.ClientSize.Height / 2) + ((float) this.y), (float) dotSize, (float) dotSize);
                 brush.Dispose();
             }
             graphics.Dispose();

@@ -14,7 +14,7 @@ namespace HyperFractal.Entity.Fractals
         private double PHI;
         private double IN3;
         private double[] n3;
-        private Matrix4d m;
+        private Matrix4d rotation;
         
         #region Public Parameter
 
@@ -49,7 +49,7 @@ namespace HyperFractal.Entity.Fractals
             View.Zoom = 4;
             View.CameraZ = 4.1;
             // Fixed 75 degree rotation around Y, applied in every iteration.
-            m = Matrix4d.CreateRotationY((double)MathHelper.DegreesToRadians(75f));
+            rotation = Matrix4d.CreateRotationY(MathHelper.DegreesToRadians(75f));
             PHI = 0.5 * (1.0 + Math.Sqrt(5.0));
             stc = new double[]{ 2.0, 4.8, 0.0 };
             IN3 = 1.0 / Math.Sqrt(14.0 + 6.0*Math.Sqrt(5.0));
@@ -60,10 +60,9 @@ namespace HyperFractal.Entity.Fractals
         
         public override bool IsInSet(double x, double y, double z)
         {
-            double tempW;
-            double temp2;
+            double lengthSquared;
 
-            tempW = x * x + y * y + z * z;
+            lengthSquared = x * x + y * y + z * z;
             for (int i = 0; i < _iterations; i++)
             {
                 // Absolute values followed by the three compare-and-swaps sort the coordinates so
@@ -86,13 +85,13 @@ namespace HyperFractal.Entity.Fractals
                 }
                 if (y - z < 0.0)
                 {
-                    temp2 = z;
+                    temp = z;
                     z = y;
-                    y = temp2;
+                    y = temp;
                 }
 
                 var v = new Vector3d(x, y, z);
-                v = Vector3d.Transform(v, m);
+                v = Vector3d.Transform(v, rotation);
                 x = v.X;
                 y = v.Y;
                 z = v.Z;
@@ -106,10 +105,10 @@ namespace HyperFractal.Entity.Fractals
                 if (y > 0.5 * stc[1] * (_scale - 1.0))
                     y -= stc[1] * (_scale - 1.0);
 
-                tempW = x * x + y * y + z * z;
+                lengthSquared = x * x + y * y + z * z;
                 
                 // Bail is compared with the squared radius, so the default 4 means radius 2.
-                if (tempW >= _bail)
+                if (lengthSquared >= _bail)
                     return false;
             }
 

@@ -17,7 +17,7 @@ namespace HyperFractal.Entity.Fractals
         /// <summary>
         /// Fixed 75 degree rotation about Y, applied after every wrap.
         /// </summary>
-        private Matrix4d m;
+        private Matrix4d rotation;
 
         public FMengerIFS()
         {
@@ -29,7 +29,7 @@ namespace HyperFractal.Entity.Fractals
             this.View._cameraY = 0.5;
             this.View.Zoom = 1.0;
             this._bail = 10.0;
-            this.m = Matrix4d.CreateRotationY((double) MathHelper.DegreesToRadians(75f));
+            this.rotation = Matrix4d.CreateRotationY(MathHelper.DegreesToRadians(75f));
         }
 
         [Category("Math"), Description("Bail (limit)")]
@@ -74,7 +74,7 @@ namespace HyperFractal.Entity.Fractals
                 y = (y * this._scale) % 3.0;
                 z = (z * this._scale) % 3.0;
                 Vector3d point = new Vector3d(x, y, z);
-                point = Vector3d.Transform(point, this.m);
+                point = Vector3d.Transform(point, this.rotation);
                 x = point.X;
                 y = point.Y;
                 z = point.Z;

@@ -87,9 +87,9 @@ namespace HyperFractal.Entity.Fractals
             Point3d[] buffer = new Point3d[length];
             // The view spans from -Zoom to +Zoom on each axis. Example: Zoom 1.5 at resolution 600
             // gives 0.005 per pixel, and 300 steps gives a depth step of 0.01.
-            double stepX = (this.View.Zoom * 2.0) / ((double) resolution);
-            double stepY = (this.View.Zoom * 2.0) / ((double) resolution);
-            double stepZ = (2.0 * this.View.Zoom) / ((double) steps);
+            double stepX = (this.View.Zoom * 2.0) / resolution;
+            double stepY = (this.View.Zoom * 2.0) / resolution;
+            double stepZ = (2.0 * this.View.Zoom) / steps;
             double left = -this.View.Zoom;
             double top = this.View.Zoom;
             // Marching stops once a transformed depth reaches twice |_minZ|. For example, a _minZ
@@ -170,8 +170,7 @@ namespace HyperFractal.Entity.Fractals
                                     y = transformed.Y,
                                     z = transformed.Z
                                 };
-                                byte white = point.a = 0xff;
-                                point.r = point.g = point.b = white;
+                                point.r = point.g = point.b = point.a = 0xff;
                                 buffer[column + offset] = point;
                                 hits++;
                             }
