@@ -42,8 +42,8 @@ namespace HyperFractal.Entity.Fractals
         
         protected double _im;
         /// <summary>
-        /// Field initialisers hold the fallback values that Deserialize also uses; the constructor
-        /// overrides them with the start-up defaults.
+        /// The constructor overrides these field initialisers with the start-up defaults, which are
+        /// also Deserialize's fallback values.
         /// </summary>
         protected double _power = 8.0;
         protected double _bail = 1.5;
