@@ -99,10 +99,8 @@ namespace HyperFractal.Controls
                     Point3d cp = GSpot.I.CurrentRender.ZBuffer[x + y * res];
                     if (cp != null)
                     {
-                        Point3d p1 = null;
-                        Point3d p2 = null;
-                        p1 = GSpot.I.CurrentRender.ZBuffer[x - 1 + (y - 1) * res];
-                        p2 = GSpot.I.CurrentRender.ZBuffer[x + (y - 1) * res];
+                        Point3d p1 = GSpot.I.CurrentRender.ZBuffer[x - 1 + (y - 1) * res];
+                        Point3d p2 = GSpot.I.CurrentRender.ZBuffer[x + (y - 1) * res];
                         if (p1 != null && p2 != null)
                         {
                             // The first triangle assigns n and the later ones add to it. Each term
@@ -515,10 +513,7 @@ namespace HyperFractal.Controls
                             {
                                 op2.X = td.x; op2.Z = td.z;
                                 Vector3d op22d = Vector3d.Transform(op2, rotMatrix);
-                                bool isShade = false;
                                 if (op12d.Z > op22d.Z)
-                                    isShade = true;
-                                if (isShade)
                                 {
                                     // Removes a tenth of red (200 becomes 180), then copies red
                                     // into green and blue, so a shaded point turns grey.

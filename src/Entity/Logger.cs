@@ -45,7 +45,7 @@ namespace HyperFractal.Entity
                     {
                         var b = _loggerControl.LoggerTextBox;
                         // Replacing Text on every append copies the whole log, so each write costs
-                        // grows with the log's size.
+                        // more as the log grows.
                         b.Text += time + text;
                     }));
             }
